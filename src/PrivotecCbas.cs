@@ -149,14 +149,18 @@ namespace Privotec.Cbas
 
         /// <summary>
         /// Only Path survives the replay. Every cached record, lazy actions included, goes out as a
-        /// status with a fresh number and time, and the list is cleared after the loop.
+        /// status with a fresh number and time, and the list is cleared after the loop. Both hold
+        /// the lock that guards the cache, so a record cached meanwhile waits for the next call.
         /// </summary>
         public void PushCacheData()
         {
-            for (int i = 0; i < CbasData.CachedData.Count; i++)
-                SendStatus(false, CbasData.CachedData[i].Path);
+            lock (lock_obj)
+            {
+                for (int i = 0; i < CbasData.CachedData.Count; i++)
+                    SendStatus(false, CbasData.CachedData[i].Path);
 
-            CbasData.CachedData.Clear();
+                CbasData.CachedData.Clear();
+            }
         }
 
         private void PushPrivotec(string value, bool is_right_now = false)
