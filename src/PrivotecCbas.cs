@@ -83,7 +83,7 @@ namespace Privotec.Cbas
             data.Append('\t');
             data.Append(CbasFields.Mark.Value);
 
-            PushHarewarePrivotec(data.ToString(), CbasData.IsSendRightNow);
+            PushHardwarePrivotec(data.ToString(), CbasData.IsSendRightNow);
         }
 
         /// <summary>
@@ -229,7 +229,7 @@ namespace Privotec.Cbas
             return data;
         }
 
-        private void PushHarewarePrivotec(string value, bool is_right_now)
+        private void PushHardwarePrivotec(string value, bool is_right_now)
         {
             if (CbasData.IsCbasEnabled)
             {
